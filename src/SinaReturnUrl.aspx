@@ -1,0 +1,1 @@
+<%@ Page Language="C#" CodeFile="SinaReturnUrl.aspx.cs" Inherits="Account_SinaReturnUrl" %>
