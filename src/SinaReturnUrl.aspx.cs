@@ -30,6 +30,13 @@ public partial class Account_SinaReturnUrl : System.Web.UI.Page
             string returnUrl = Request["ReturnUrl"];
             Response.Redirect(IsLocalUrl(returnUrl) ? returnUrl : FormsAuthentication.DefaultUrl);
         }
+        else
+        {
+            string link = oauth.AuthorizationLinkGet(Request.Url.AbsoluteUri);
+            Session["oauth_token"] = oauth.token;
+            Session["oauth_token_secret"] = oauth.tokenSecret;
+            Response.Redirect(link);
+        }
 
     }
 
