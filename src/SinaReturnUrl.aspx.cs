@@ -59,7 +59,7 @@ public partial class Account_SinaReturnUrl : System.Web.UI.Page
             return false;
         }
         Uri absolute;
-        if (Uri.TryCreate(trimmed, UriKind.Absolute, out absolute))
+        if (!trimmed.StartsWith("/") && Uri.TryCreate(trimmed, UriKind.Absolute, out absolute))
         {
             return (absolute.Scheme == Uri.UriSchemeHttp || absolute.Scheme == Uri.UriSchemeHttps)
                 && string.Equals(absolute.Host, Request.Url.Host, StringComparison.OrdinalIgnoreCase);
