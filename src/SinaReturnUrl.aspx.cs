@@ -22,10 +22,10 @@ public partial class Account_SinaReturnUrl : System.Web.UI.Page
             Session["oauth_token"] = oauth.token;
             Session["oauth_token_secret"] = oauth.tokenSecret;
             Session["User_Session_key"] = new SysUser() { UserId = 0
-                                                        ,UserName = oauth.Verifier  
-                                                        ,DisplayName = oauth.Verifier
-                                                        ,IsAuthenticated = true
-                                                        ,HomepageAddress = oauth.Verifier                                                       
+                                                        ,UserName = oauth.UserId
+                                                        ,DisplayName = oauth.UserId
+                                                        ,IsAuthenticated = oauth.UserId != null
+                                                        ,HomepageAddress = oauth.UserId
                                                         };
             string returnUrl = Request["ReturnUrl"];
             Response.Redirect(IsLocalUrl(returnUrl) ? returnUrl : FormsAuthentication.DefaultUrl);

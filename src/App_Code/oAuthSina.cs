@@ -9,7 +9,7 @@ namespace WACommon.Web
 {
     public class oAuthSina
     {
-        public string token, tokenSecret = "", Verifier;
+        public string token, tokenSecret = "", Verifier, UserId;
         private string url = ConfigurationManager.AppSettings["SinaOAuthUrl"];
 
         public string AuthorizationLinkGet(string callback)
@@ -34,6 +34,7 @@ namespace WACommon.Web
             var reply = HttpUtility.ParseQueryString(new WebClient().DownloadString(url + step + "?" + query + "&oauth_signature=" + Uri.EscapeDataString(signature)));
             token = reply["oauth_token"];
             tokenSecret = reply["oauth_token_secret"];
+            UserId = reply["user_id"];
         }
     }
 }
