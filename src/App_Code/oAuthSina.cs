@@ -27,7 +27,7 @@ namespace WACommon.Web
         {
             var settings = ConfigurationManager.AppSettings;
             string query = "oauth_consumer_key=" + settings["SinaAppKey"] + "&oauth_nonce=" + Guid.NewGuid()
-                + "&oauth_signature_method=HMAC-SHA1&oauth_timestamp=" + (DateTime.UtcNow.Ticks - 621355968000000000) / 10000000
+                + "&oauth_signature_method=HMAC-SHA1&oauth_timestamp=" + (DateTime.UtcNow.Ticks - 621355968000000000) / TimeSpan.TicksPerSecond
                 + (token == null ? "" : "&oauth_token=" + Uri.EscapeDataString(token)) + (Verifier == null ? "" : "&oauth_verifier=" + Uri.EscapeDataString(Verifier));
             var hmac = new HMACSHA1(Encoding.ASCII.GetBytes(settings["SinaAppSecret"] + "&" + tokenSecret));
             string signature = Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes("GET&" + Uri.EscapeDataString(url + step) + "&" + Uri.EscapeDataString(query))));
